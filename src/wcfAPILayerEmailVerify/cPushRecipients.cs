@@ -92,7 +92,7 @@ namespace wcfAPILayerEmailVerify
                         string sEmailEncoded = HttpUtility.UrlEncode(sEmail);
                         string sIpEncoded = HttpUtility.UrlEncode(sIp);
 
-                        string sEndpoint = string.Format("https://api.zerobounce.net/v2/validate?api_key={0}&email={1}&ip_address={2}", sZeroBounceKey, sEmailEncoded, sIpEncoded);
+                        string sEndpoint = string.Format(Convert.ToString(ConfigurationManager.AppSettings["ZeroBounceEndpoint"]), sZeroBounceKey, sEmailEncoded, sIpEncoded);
 
                         var jsonString = client.DownloadString(sEndpoint);
                         cVerifiedZeroBounceResponse obj = JsonConvert.DeserializeObject<cVerifiedZeroBounceResponse>(jsonString);
@@ -144,7 +144,7 @@ namespace wcfAPILayerEmailVerify
                 {
                     o._TimedOutEx = false;
                     WebClientOverride client = new WebClientOverride(60000);
-                    string sAPILayerEndpoint = @"https://apilayer.net/api/check?access_key=YOUR_APILAYER_ACCESS_KEY&smtp=1&format=1";
+                    string sAPILayerEndpoint = Convert.ToString(ConfigurationManager.AppSettings["APILayerEndpoint"]);
                     string sEndpoint = String.Format("{0}&email={1}", sAPILayerEndpoint, HttpUtility.UrlEncode(sEmail));
 
                     var jsonString = client.DownloadString(sEndpoint);               
