@@ -109,7 +109,7 @@ namespace wcfAPILayerEmailVerify
                             o.IsNlConsiderable = ((o.format_valid == 1) && (o.mx_found == 1) && !(obj.free_email)) ? 1 : 0;
                             o.remarks = "daily verification";
                             o.score = (o.IsNlConsiderable == 1) ? 0.8M : 0.6M;
-                            o.disposable = (0);
+                            o.disposable = 0;
                             res = new cRetValSndy { ecode = (int)cGlobalSettings.eVerificationStatus.SUCCESS, eres = o };
                         }
                     }
@@ -118,7 +118,7 @@ namespace wcfAPILayerEmailVerify
             catch (Exception exc)
             {
                 o._TimedOutEx = true;
-                o.IsVerified = (0);
+                o.IsVerified = 0;
                 log.WriteLogFile(string.Format("cPushRecipients::GetEmailVerificationStatus():, Exception Raised: {0}", exc.ToString()));
                 res = new cRetValSndy { ecode = (int)cGlobalSettings.eVerificationStatus.EXCEPTION, eres = o };
             }
@@ -155,7 +155,7 @@ namespace wcfAPILayerEmailVerify
                         o.semail = sEmail;
                         o.sdomain = obj.domain;
                         o.format_valid = obj.format_valid == true ? 1 : 0;
-                        o.IsVerified = (1);
+                        o.IsVerified = 1;
                         o.IsConsiderable = ((obj.format_valid == true) && (obj.mx_found == true) && (obj.smtp_check == true))?1:0;
                         o.IsNlConsiderable = ((obj.score > 0.4) && (obj.format_valid == true) && (obj.mx_found == true) && (obj.smtp_check == true) && (!obj.disposable)) ? 1 : 0;
                         o.mx_found = (obj.mx_found == true)?1:0;
@@ -170,7 +170,7 @@ namespace wcfAPILayerEmailVerify
             catch(Exception exc)
             {
                 o._TimedOutEx = true;
-                o.IsVerified = (0);
+                o.IsVerified = 0;
                 log.WriteLogFile(string.Format("cPushRecipients::GetEmailVerificationStatus():, Exception Raised: {0}", exc.ToString()));              
                 res = new cRetValSndy { ecode = (int)cGlobalSettings.eVerificationStatus.EXCEPTION, eres = o };
             }
